@@ -25,6 +25,12 @@ namespace System.Data.OleDb
 		// Sheet name with "$" to its rows, in workbook order; the first row is the header.
 		internal List<KeyValuePair<string, List<object[]>>> Sheets;
 
+		// Code pages for .xls workbooks, registered once.
+		static OleDbConnection()
+		{
+			Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+		}
+
 		public OleDbConnection()
 		{
 		}
@@ -40,7 +46,6 @@ namespace System.Data.OleDb
 		{
 			DbConnectionStringBuilder builder = new DbConnectionStringBuilder();
 			builder.ConnectionString = ConnectionString;
-			Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
 			Sheets = new List<KeyValuePair<string, List<object[]>>>();
 			using (FileStream stream = File.OpenRead((string)builder["Data Source"]))
 			using (IExcelDataReader reader = ExcelReaderFactory.CreateReader(stream))
@@ -91,9 +96,11 @@ namespace System.Data.OleDb
 			}
 			for (int i = 0; i < restrictions.Length; i++)
 			{
+				if (restrictions[i] == null)
+					continue;
 				foreach (DataRow row in table.Select())
 				{
-					if (restrictions[i] != null && !row[i].Equals(restrictions[i]))
+					if (!row[i].Equals(restrictions[i]))
 						table.Rows.Remove(row);
 				}
 			}
