@@ -193,12 +193,16 @@ namespace ZALVOVEX.SQLDatabases
                     OleCommand = new OleDbCommand(keyOledbCommand, OleConnect);
                     // The connection is not closed here; the returned reader needs it open, so the
                     // caller must close the reader and with it the connection. On any failure null
-                    // is returned and a connection already opened stays open.
-                    OleDataReadder = OleCommand.ExecuteReader();
+                    // is returned and a connection already opened is closed.
+                    OleDataReadder = OleCommand.ExecuteReader(CommandBehavior.CloseConnection);
                     return OleDataReadder;
 			}
 			catch (Exception)
 			{
+				if (OleConnect != null)
+				{
+					OleConnect.Close();
+				}
 				return null;
 			}
 		}

@@ -11,7 +11,8 @@ namespace ZALVOVEX.SQLDatabases.Tests
 	// Classes (Code, Title; C1, Math).
 	public class ExcelJobsTests
 	{
-		private static readonly string Book = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + Path.Combine(AppContext.BaseDirectory, "data", "book.xlsx") + ";Extended Properties=\"Excel 12.0 Xml;HDR=YES\"";
+		private static readonly string BookPath = Path.Combine(AppContext.BaseDirectory, "data", "book.xlsx");
+		private static readonly string Book = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + BookPath + ";Extended Properties=\"Excel 12.0 Xml;HDR=YES\"";
 
 		[Fact]
 		public void ExcOleDbSchemaTableListsSheetsOrNullForMissingFile()
@@ -40,7 +41,10 @@ namespace ZALVOVEX.SQLDatabases.Tests
 			Assert.Equal(new object[] { 7.0, "Binh" }, new[] { reader.GetValue(0), reader.GetValue(1) });
 			Assert.False(reader.Read());
 			reader.Close();
+			// Closing the reader releases the workbook, and so does a failed read; a held one throws here.
+			File.Open(BookPath, FileMode.Open, FileAccess.Read, FileShare.None).Dispose();
 			Assert.Null(ExcuteQuery.ExcOleReaderDataSource(Book, "Students", new string[0]));
+			File.Open(BookPath, FileMode.Open, FileAccess.Read, FileShare.None).Dispose();
 		}
 
 		[Fact]

@@ -2,7 +2,8 @@
 // workbook named by the connection string's Data Source, .xlsx or .xls, with ExcelDataReader;
 // each sheet is a table named after it with "$" added, its first row holding the column names.
 // It answers the Tables and Columns schemas and one form of SQL, "SELECT * FROM [Sheet$]" or
-// "SELECT [a],[b] FROM [Sheet$]", and writes nothing.
+// "SELECT [a],[b] FROM [Sheet$]", and writes nothing. As the provider does, an open connection
+// holds the workbook so that others may only read it.
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
@@ -24,6 +25,7 @@ namespace System.Data.OleDb
 	{
 		// Sheet name with "$" to its rows, in workbook order; the first row is the header.
 		internal List<KeyValuePair<string, List<object[]>>> Sheets;
+		private FileStream workbook;
 
 		// Code pages for .xls workbooks, registered once.
 		static OleDbConnection()
@@ -47,8 +49,8 @@ namespace System.Data.OleDb
 			DbConnectionStringBuilder builder = new DbConnectionStringBuilder();
 			builder.ConnectionString = ConnectionString;
 			Sheets = new List<KeyValuePair<string, List<object[]>>>();
-			using (FileStream stream = File.OpenRead((string)builder["Data Source"]))
-			using (IExcelDataReader reader = ExcelReaderFactory.CreateReader(stream))
+			workbook = new FileStream((string)builder["Data Source"], FileMode.Open, FileAccess.Read, FileShare.Read);
+			using (IExcelDataReader reader = ExcelReaderFactory.CreateReader(workbook, new ExcelReaderConfiguration { LeaveOpen = true }))
 			{
 				do
 				{
@@ -70,6 +72,11 @@ namespace System.Data.OleDb
 
 		public void Close()
 		{
+			if (workbook != null)
+			{
+				workbook.Dispose();
+			}
+			workbook = null;
 			Sheets = null;
 		}
 
@@ -120,7 +127,7 @@ namespace System.Data.OleDb
 		}
 
 		// An unknown sheet or column throws.
-		public OleDbDataReader ExecuteReader()
+		public OleDbDataReader ExecuteReader(CommandBehavior behavior)
 		{
 			Match match = Regex.Match(commandText, @"^\s*SELECT\s+(.+?)\s+FROM\s+\[(.+)\]\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
 			if (!match.Success)
@@ -131,13 +138,13 @@ namespace System.Data.OleDb
 			int[] indexes = names.Select(name => Array.IndexOf(header, name)).ToArray();
 			if (indexes.Contains(-1))
 				throw new ArgumentException("Unknown column in: " + commandText);
-			return new OleDbDataReader(names, rows.Skip(1).Select(row => indexes.Select(i => row[i] ?? DBNull.Value).ToArray()).ToList(), connection);
+			return new OleDbDataReader(names, rows.Skip(1).Select(row => indexes.Select(i => row[i] ?? DBNull.Value).ToArray()).ToList(), behavior == CommandBehavior.CloseConnection ? connection : null);
 		}
 
 		// The first column of the first row, or null when there is no row.
 		public object ExecuteScalar()
 		{
-			OleDbDataReader reader = ExecuteReader();
+			OleDbDataReader reader = ExecuteReader(CommandBehavior.Default);
 			return reader.Read() ? reader.GetValue(0) : null;
 		}
 	}
@@ -176,10 +183,13 @@ namespace System.Data.OleDb
 			return rows[current][i];
 		}
 
-		// Closes the connection too, which the library leaves open for the reader.
+		// Closes the connection too when the command ran with CommandBehavior.CloseConnection.
 		public void Close()
 		{
-			connection.Close();
+			if (connection != null)
+			{
+				connection.Close();
+			}
 		}
 	}
 }
