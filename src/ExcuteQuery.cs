@@ -358,14 +358,13 @@ namespace ZALVOVEX.SQLDatabases
 				oleconection = new OleDbConnection(connectionString);
 				oleconection.Open();
 				oleCommand = new OleDbCommand(sqlcommand,oleconection);
-				// Null is returned both for a failure and for an empty result, so the caller
-				// cannot tell them apart.
+				// A failure is thrown, as in ExcScalar, so that it is not taken for an empty result.
 				Object value = oleCommand.ExecuteScalar();
 				return value;
 			}
 			catch (Exception)
 			{
-				return null;
+				throw;
 			}
 			finally
 			{

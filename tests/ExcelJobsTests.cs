@@ -48,11 +48,11 @@ namespace ZALVOVEX.SQLDatabases.Tests
 		}
 
 		[Fact]
-		public void ExcOleScalarGivesFirstValueOrNullForUnknownColumn()
+		public void ExcOleScalarGivesFirstValueOrThrowsForUnknownColumn()
 		{
 			Assert.Equal("C1", ExcuteQuery.ExcOleScalar(Book, "select * from [Classes$]"));
 			Assert.Equal("Math", ExcuteQuery.ExcOleScalar(Book, "SELECT [Title] FROM [Classes$]"));
-			Assert.Null(ExcuteQuery.ExcOleScalar(Book, "SELECT [Teacher] FROM [Classes$]"));
+			Assert.ThrowsAny<Exception>(() => ExcuteQuery.ExcOleScalar(Book, "SELECT [Teacher] FROM [Classes$]"));
 		}
 	}
 
