@@ -58,7 +58,6 @@ namespace ZALVOVEX.SQLDatabases
 		{
 			MySqlConnection mySqlConnection = null;
 			MySqlCommand mySqlCommand = null;
-			Object ketqua = null;
 			try
 			{
 				mySqlConnection = new MySqlConnection();
@@ -67,8 +66,7 @@ namespace ZALVOVEX.SQLDatabases
 				mySqlCommand = new MySqlCommand(mySqlcommand, mySqlConnection);
 				// Returns the first column of the first row; an empty result gives null, and a SQL
 				// NULL gives DBNull.
-				ketqua = mySqlCommand.ExecuteScalar();
-				return ketqua;
+				return mySqlCommand.ExecuteScalar();
 			}
 			catch (Exception ex)
 			{
@@ -359,8 +357,7 @@ namespace ZALVOVEX.SQLDatabases
 				oleconection.Open();
 				oleCommand = new OleDbCommand(sqlcommand,oleconection);
 				// A failure is thrown, as in ExcScalar, so that it is not taken for an empty result.
-				Object value = oleCommand.ExecuteScalar();
-				return value;
+				return oleCommand.ExecuteScalar();
 			}
 			catch (Exception)
 			{
