@@ -170,7 +170,6 @@ namespace ZALVOVEX.SQLDatabases
 		{
 			OleDbConnection OleConnect = null;
 			OleDbCommand OleCommand = null;
-			OleDbDataReader OleDataReadder = null;
 			string keyOledbCommand = "Select ";
 			try
 			{
@@ -192,8 +191,7 @@ namespace ZALVOVEX.SQLDatabases
                     // The connection is not closed here; the returned reader needs it open, so the
                     // caller must close the reader and with it the connection. On any failure null
                     // is returned and a connection already opened is closed.
-                    OleDataReadder = OleCommand.ExecuteReader(CommandBehavior.CloseConnection);
-                    return OleDataReadder;
+                    return OleCommand.ExecuteReader(CommandBehavior.CloseConnection);
 			}
 			catch (Exception)
 			{
@@ -252,7 +250,6 @@ namespace ZALVOVEX.SQLDatabases
 		public static DataTable ExcOleDbSchemaTable(string connectionString)
 		{
 			OleDbConnection myConnection = null;
-			DataTable TableShema = null;
 			try
 			{
 				myConnection = new OleDbConnection();
@@ -260,8 +257,7 @@ namespace ZALVOVEX.SQLDatabases
 				myConnection.Open();
 				// The restriction array is catalog, schema, table name, table type; "TABLE" limits
 				// rows to sheets and named ranges. Null is returned when opening or reading fails.
-				TableShema = myConnection.GetOleDbSchemaTable(OleDbSchemaGuid.Tables, new object[] { null, null, null, "TABLE" });
-				return TableShema;
+				return myConnection.GetOleDbSchemaTable(OleDbSchemaGuid.Tables, new object[] { null, null, null, "TABLE" });
 			}
 			catch (Exception)
 			{
@@ -285,7 +281,6 @@ namespace ZALVOVEX.SQLDatabases
 		public static DataTable ExcOleDbSchemaColumn(string connectionString, string tableName)
 		{
 			OleDbConnection myConnection = null;
-			DataTable TableShema =null;
 			try
 			{
 				myConnection = new OleDbConnection();
@@ -294,8 +289,7 @@ namespace ZALVOVEX.SQLDatabases
 				// The third restriction filters to one table, so tableName must match the schema
 				// name exactly, usually including the "$" suffix; an unmatched name gives an empty
 				// table, not null.
-				TableShema = myConnection.GetOleDbSchemaTable(OleDbSchemaGuid.Columns, new object[] { null, null, tableName, null });
-				return TableShema;
+				return myConnection.GetOleDbSchemaTable(OleDbSchemaGuid.Columns, new object[] { null, null, tableName, null });
 			}
 			catch (Exception)
 			{
